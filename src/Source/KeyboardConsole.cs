@@ -14,15 +14,12 @@ namespace KeyboardInstrument
       this.instrument = instrument;
     }
 
-    protected override void LoadGraphicsContent(bool loadAllContent)
+    protected override void LoadContent()
     {
-      if (loadAllContent)
-      {
-        this.sprites = new SpriteBatch(this.GraphicsDevice);
-        this.texture = this.content.Load<Texture2D>("content/texture/KeyboardInstrument");
-      }
+      this.sprites = new SpriteBatch(this.GraphicsDevice);
+      this.texture = this.content.Load<Texture2D>("content/texture/KeyboardInstrument");
 
-      base.LoadGraphicsContent(loadAllContent);
+      base.LoadContent();
     }
 
     private static readonly KeyValuePair<Keys, int>[] assigns = new KeyValuePair<Keys, int>[]

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 namespace KeyboardInstrument
 {
@@ -27,12 +26,9 @@ namespace KeyboardInstrument
     private readonly GraphicsDeviceManager graphics;
     private readonly ContentManager content;
 
-    protected override void UnloadGraphicsContent(bool unloadAllContent)
+    protected override void UnloadContent()
     {
-        if (unloadAllContent)
-        {
-            this.content.Unload();
-        }
+      this.content.Unload();
     }
 
     protected override void Update(GameTime gameTime)
