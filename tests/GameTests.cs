@@ -122,6 +122,8 @@ namespace KeyboardInstrument.Tests
     [Fact]
     public void PlaceAndZoomMoveTheDrawingAndTheHitTest()
     {
+      Vector2 offset = this.console.PositionOffset;
+      float scale = this.console.Scale;
       this.console.PositionOffset = new Vector2(20, 40);
       this.console.Scale = 0.2f;
       try
@@ -143,8 +145,8 @@ namespace KeyboardInstrument.Tests
       finally
       {
         this.instrument.KeyOff(0);
-        this.console.PositionOffset = new Vector2(-300f, 200f);
-        this.console.Scale = 0.25f;
+        this.console.PositionOffset = offset;
+        this.console.Scale = scale;
       }
     }
 
