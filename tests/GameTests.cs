@@ -62,14 +62,14 @@ namespace KeyboardInstrument.Tests
       this.game.RunOneFrame();
 
       InstrumentKey key = this.instrument[57];
-      Assert.True(key.Velocity);
+      Assert.True(key.Pressed);
       Assert.Equal("57", key.Cue.Name);
       Assert.True(key.Cue.IsPlaying);
       Assert.Equal(Color.Red, this.Pixel(500, 264));
 
       this.instrument.KeyOff(57);
       this.game.RunOneFrame();
-      Assert.False(key.Velocity);
+      Assert.False(key.Pressed);
       Assert.Equal(Color.White, this.Pixel(500, 264));
     }
 
@@ -87,7 +87,7 @@ namespace KeyboardInstrument.Tests
       this.instrument.KeyOn(-1);
       this.instrument.KeyOn(96);
       this.instrument.KeyOff(96);
-      Assert.DoesNotContain(this.game.Components.OfType<InstrumentKey>(), key => key.Velocity);
+      Assert.DoesNotContain(this.game.Components.OfType<InstrumentKey>(), key => key.Pressed);
     }
 
     private int FramesUntilTheCueIsDropped(InstrumentKey key)
@@ -140,7 +140,7 @@ namespace KeyboardInstrument.Tests
         // The pointer going from key 0 to key 3 lets key 0 go, only if the hit test follows the new placement.
         Mouse.SetPosition(60, 100);
         this.game.RunOneFrame();
-        Assert.False(this.instrument[0].Velocity);
+        Assert.False(this.instrument[0].Pressed);
       }
       finally
       {
@@ -159,7 +159,7 @@ namespace KeyboardInstrument.Tests
       InstrumentKey key = new InstrumentKey(this.game, this.instrument, "missing", Vector2.Zero, Rectangle.Empty);
       key.Press();
       key.Update(new GameTime());
-      Assert.True(key.Velocity);
+      Assert.True(key.Pressed);
       Assert.Null(key.Cue);
     }
   }

@@ -23,7 +23,7 @@ namespace KeyboardInstrument
       }
     }
 
-    public bool Velocity
+    public bool Pressed
     {
       get
       {

@@ -126,7 +126,7 @@ namespace KeyboardInstrument
 
         Vector2 p = key.Position * this.scale + this.positionOffset;
 
-        this.sprites.Draw(this.texture, p, key.SourceRectangle, colors[key.Velocity ? 1 : 0], 0, Vector2.Zero, this.scale, SpriteEffects.None, 1f);
+        this.sprites.Draw(this.texture, p, key.SourceRectangle, colors[key.Pressed ? 1 : 0], 0, Vector2.Zero, this.scale, SpriteEffects.None, 1f);
       }
 
       sprites.End();
