@@ -29,7 +29,7 @@ namespace KeyboardInstrument
       }
     }
 
-    private readonly InstrumentKey[] keys = new InstrumentKey[MaximumOctave * 12];
+    private readonly InstrumentKey[] keys = new InstrumentKey[MaximumOctave * KeysPerOctave];
 
     public Instrument(Game game, Audio audio) 
       : base(game)
@@ -38,10 +38,10 @@ namespace KeyboardInstrument
 
       for (int k = 0; k < keys.Length; k++)
       {
-        int o = k % 12;
+        int o = k % KeysPerOctave;
         int i = kinds[o];
 
-        int j = k / 12;
+        int j = k / KeysPerOctave;
         Vector2 p = new Vector2(j * WidthPerOctave, 0);
 
         p.X += locations[o].X;
@@ -89,7 +89,7 @@ namespace KeyboardInstrument
     private const int rw = 2;
     private const int b = 3;
 
-    private static readonly Point[] locations = new Point[12]
+    private static readonly Point[] locations = new Point[KeysPerOctave]
       {
         new Point(0, 0),
         new Point(64, 0),
@@ -139,7 +139,7 @@ namespace KeyboardInstrument
         keyPos += 21;
       }
 
-      return keyMap[keyPos] + Octave * 12;
+      return keyMap[keyPos] + Octave * KeysPerOctave;
     }
 
     public InstrumentKey this[int key]
