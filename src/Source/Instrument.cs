@@ -38,14 +38,14 @@ namespace KeyboardInstrument
 
       for (int k = 0; k < keys.Length; k++)
       {
-        int o = k % KeysPerOctave;
-        int i = kinds[o];
+        int note = k % KeysPerOctave;
+        int kind = kinds[note];
 
-        int j = k / KeysPerOctave;
-        Vector2 p = new Vector2(j * WidthPerOctave, 0);
+        int octave = k / KeysPerOctave;
+        Vector2 p = new Vector2(octave * WidthPerOctave, 0);
 
-        p.X += locations[o].X;
-        Rectangle r = keyRectangles[i];
+        p.X += locations[note].X;
+        Rectangle r = keyRectangles[kind];
 
         game.Components.Add(this.keys[k] = new InstrumentKey(game, this, String.Format("{0}", k), p, r));
       }
@@ -120,8 +120,8 @@ namespace KeyboardInstrument
       p.X = (int)(x / scale);
       p.Y = (int)(y / scale);
 
-      int Octave = (int)Math.Floor(p.X / (float)WidthPerOctave);
-      if (Octave < 0 || Octave >= MaximumOctave)
+      int octave = (int)Math.Floor(p.X / (float)WidthPerOctave);
+      if (octave < 0 || octave >= MaximumOctave)
       {
         return -1;
       }
@@ -139,7 +139,7 @@ namespace KeyboardInstrument
         keyPos += 21;
       }
 
-      return keyMap[keyPos] + Octave * KeysPerOctave;
+      return keyMap[keyPos] + octave * KeysPerOctave;
     }
 
     public InstrumentKey this[int key]
